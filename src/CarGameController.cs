@@ -99,12 +99,9 @@ public  class CarGameController : MonoBehaviour
         TotalTimer = Time.realtimeSinceStartup;
      
         calTimer += Time.deltaTime;
-        // Reports play time every 30 s, capped at 60 reports. calTimer resets to 0 while the
-        // threshold grows by 30 each time, so the gap between reports lengthens: 30 s, then 60 s,
-        // then 90 s.
+        // Reports play time every 30 s, capped at 60 reports.
         if (calTimer > 30*thirtySecondTimes&&thirtySecondTimes<=60)
         {
-            calTimer = 0;
             // The ratio is GameTimer over time since startup, formatted to one decimal.
             MrAdManager.Event("playtime1", (30 * thirtySecondTimes).ToString(), (GameTimer / TotalTimer).ToString("f1"));
             thirtySecondTimes++;

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// 汽车相机
+/// </summary>
+public class CarCam : MonoBehaviour
+{
+    public void FinishCamAnim(Vector3 endPos)
+    {
+        transform.position = endPos;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// 游戏中的车辆
+/// </summary>
+public class CarController : MonoBehaviour
+{
+    public CarItem carItem;
+}

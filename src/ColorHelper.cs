@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 颜色辅助
+/// </summary>
+public class ColorHelper : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 第二次指导面板
+/// </summary>
+public class GuidePanelB : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 升级面板
+/// </summary>
+public class LevelUpPanel : BasePanel
+{
+}
