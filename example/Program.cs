@@ -121,7 +121,7 @@ public static class Program
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         try
         {
-            if (words.Length == 1 && Enum.TryParse(words[0], true, out KeyCode key) && Enum.IsDefined(key))
+            if (words.Length == 1 && char.IsLetter(words[0][0]) && Enum.TryParse(words[0], true, out KeyCode key) && Enum.IsDefined(key))
             {
                 Host.Press(key);
             }
@@ -129,8 +129,8 @@ public static class Program
             {
                 string[] target = words[1].Split('.');
                 MonoBehaviour component = roots.SelectMany(All).Select(t => t.GetComponent<MonoBehaviour>())
-                    .First(b => b != null && b.GetType().Name == target[0]);
-                var method = component.GetType().GetMethod(target[1]);
+                    .FirstOrDefault(b => b != null && b.GetType().Name == target[0]);
+                var method = component?.GetType().GetMethod(target.Last()) ?? throw new ArgumentException("the scene has no " + words[1]);
                 object[] args = method.GetParameters().Select((p, i) => i == 0 && words.Length == 3
                     ? Convert.ChangeType(words[2], p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
                 method.Invoke(component, args);
