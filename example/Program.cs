@@ -155,21 +155,21 @@ public static class Program
     private static void Print()
     {
         Console.WriteLine("----");
-        foreach (Transform root in roots) Print(root, "");
+        foreach (Transform root in roots) Print(root, "", 0);
     }
 
-    private static void Print(Transform t, string path)
+    private static void Print(Transform t, string path, int index)
     {
         if (!t.gameObject.activeSelf) return;
         path += t.gameObject.name;
         if (t.parent != null && Enumerable.Range(0, t.parent.childCount).Count(i => t.parent.GetChild(i).gameObject.name == t.gameObject.name) > 1)
         {
-            path += "[" + Enumerable.Range(0, t.parent.childCount).First(i => t.parent.GetChild(i) == t) + "]";
+            path += "[" + index + "]";
         }
         Text text = t.GetComponent<Text>();
         Image image = t.GetComponent<Image>();
         if (text != null) Console.WriteLine(path + ": " + text.text);
         if (image != null) Console.WriteLine(path + ": [" + image.sprite?.name + "]");
-        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), path + "/");
+        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), path + "/", i);
     }
 }
