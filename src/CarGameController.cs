@@ -210,7 +210,7 @@ public  class CarGameController : MonoBehaviour
         {
             Destroy(gameCarParent.GetChild(0).gameObject);
         }
-        GameObject gameCar = GameObject.Instantiate(LoadCarItem(caritem, true));
+        GameObject gameCar = GameObject.Instantiate(LoadCarItem(caritem, false));
         gameCarParent.GetComponent<CarController>().carItem= caritem;
         gameCar.transform.SetParent(gameCarParent, false);
         gameCar.transform.localPosition = Vector3.zero;

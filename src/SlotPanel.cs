@@ -202,8 +202,9 @@ public class SlotPanel : MonoBehaviour
             }
             else
             {
-                // Assumes at least one occupied slot; on an all-empty board with a single slot
-                // this indexes an empty list.
+                // Copies a slot holding a car, not a box. Assumes at least one such slot; with none
+                // (only boxes, or a single slot) this indexes an empty list.
+                notEmptySlotList.RemoveAll(slot => slot.carItemUI == null);
                 int index1 = Random.Range(0, notEmptySlotList.Count);
                 CarItem tempCarItem = SlotManager.Instance.GetCarItemById(notEmptySlotList[index1].carItemUI.item.ID);
                 emptySlotList[index].CreateCarItem(tempCarItem);

@@ -108,7 +108,7 @@ public class CarGameControllerTests
         game.UpdataCarPreView(Play.Car(6), false);
         Assert.Equal("1 Cars/car6/car61(Clone)", Shown(game.newCarParent));
         Assert.Equal("1 Cars/car5/car51(Clone)", Shown(game.previewCarParent.transform));
-        Assert.Equal("1 Cars/car5/car51(Clone)", Shown(game.gameCarParent));
+        Assert.Equal("1 Cars/car5/car5(Clone)", Shown(game.gameCarParent));
         Assert.False(game.previewCarParent.effect.gameObject.activeSelf);
         Assert.Equal(5, game.currentCarId);
         Assert.Equal(5, game.gameCarParent.GetComponent<CarController>().carItem.ID);

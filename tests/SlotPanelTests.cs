@@ -48,6 +48,14 @@ public class SlotPanelTests
         Assert.Equal(1, Play.Boxes("Box1"));
         for (int i = 0; i < 6; i++) Play.Press(KeyCode.K);
         Assert.Equal(12, panel.slotList.Count);
+        // With one slot left, C copies a car on the board, never a box.
+        for (int i = 0; i < 10; i++)
+        {
+            Play.NewScene();
+            for (int s = 2; s < 5; s++) SlotPanel.Instance.slotList[s].AddBox(1);
+            Play.Press(KeyCode.C);
+            Assert.Equal(1, SlotPanel.Instance.slotList[5].GetItemId());
+        }
     }
 
     [Fact]
