@@ -10,6 +10,6 @@ public class BuyCarManager
     /// </summary>
     public void SyncSpeed()
     {
-        CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutccputSpeed());
+        CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutputSpeed());
     }
 }

@@ -210,7 +210,7 @@ public class SlotPanel : MonoBehaviour
                 emptySlotList[index].CreateCarItem(tempCarItem);
             }
             // Any car added changes earnings, so the per-second total is recomputed and broadcast.
-            CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", UpdateOutccputSpeed());
+            CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", UpdateOutputSpeed());
 
         }
         else
@@ -237,7 +237,7 @@ public class SlotPanel : MonoBehaviour
                 // Callers read currentCreateSlot to find where the last car by ID landed.
                 currentCreateSlot = emptySlotList[index];
             }
-            CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", UpdateOutccputSpeed());
+            CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", UpdateOutputSpeed());
             return true;
         }
         TipManager.ins.ShowText("没有多余空位");
@@ -259,7 +259,7 @@ public class SlotPanel : MonoBehaviour
                 CarItem tempCarItem = SlotManager.Instance.GetCarItemById(id);
                 emptySlotList[0].CreateCarItem(tempCarItem);
             }
-            CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", UpdateOutccputSpeed());
+            CarGameController.EventDispatcher.DispatchEvent("event_outputspeed", UpdateOutputSpeed());
             return true;
         }
         TipManager.ins.ShowText("没有多余空位");
@@ -568,7 +568,7 @@ public class SlotPanel : MonoBehaviour
         spriteAnim.gameObject.SetActive(false);
     }
     //计算每秒产出
-    public decimal UpdateOutccputSpeed()
+    public decimal UpdateOutputSpeed()
     {
         decimal num = 0;
         notEmptySlotList=null;
