@@ -70,7 +70,7 @@ public  class CarGameController : MonoBehaviour
     }
     private void Awake()
     {
-        ((MainPanel)UIMng.GetPanel(PanelType.MainPanel)).OnEnter();
+        UIMng.GetPanel(PanelType.MainPanel).OnEnter();
         UIMng.GetPanel(PanelType.TaskPanel);
         // Listeners are added here and removed in OnDestroy; the dispatcher is static, so skipping
         // removal would keep calls to a destroyed controller.
@@ -180,13 +180,11 @@ public  class CarGameController : MonoBehaviour
         // The unlocked-car display is replaced unless a skin change is active; Try forces it.
         if (!GameController.Instance.IsChangeSkin||Try)
         {
-            CarItem tempCarItem = caritem;
-            tempCarItem = caritem;
             if (newCarParent.childCount > 0)
             {
                 Destroy(newCarParent.GetChild(0).gameObject);
             }
-            GameObject temp = GameObject.Instantiate(LoadCarItem(tempCarItem, true));
+            GameObject temp = GameObject.Instantiate(LoadCarItem(caritem, true));
             temp.transform.SetParent(newCarParent.transform, false);
             temp.transform.localPosition = Vector3.zero;
         }

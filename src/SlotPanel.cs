@@ -64,8 +64,7 @@ public class SlotPanel : MonoBehaviour
         {
             return;
         }
-        List<Slot> emptySlotList;
-        emptySlotList = FindEmptySlot();
+        List<Slot> emptySlotList = FindEmptySlot();
         if (emptySlotList.Count > 0)
         {
             // Box type 5 marks a super supply box, as opposed to type 1 from the regular timer.
@@ -81,8 +80,7 @@ public class SlotPanel : MonoBehaviour
         // Re-registering under the same "CheckADCar" key is how repeated AddFreeCar calls share
         // one poller.
         TimerManager.AddTimerRepeat("CheckADCar", 0.2f, (object[] args) => {
-            List<Slot> emptySlotList;
-            emptySlotList = FindEmptySlot();
+            List<Slot> emptySlotList = FindEmptySlot();
             if (emptySlotList.Count > 0)
             {
                 // When every pending car fits, the counter is zeroed and the poller removes
@@ -174,8 +172,7 @@ public class SlotPanel : MonoBehaviour
         {
             return;
         }
-        List<Slot> emptySlotList;
-        emptySlotList = FindEmptySlot();
+        List<Slot> emptySlotList = FindEmptySlot();
         if (emptySlotList.Count > 0)
         {
             emptySlotList[Random.Range(0, emptySlotList.Count)].AddBox(1);
@@ -229,7 +226,6 @@ public class SlotPanel : MonoBehaviour
         if (emptySlotList.Count > 0)
         {
             int index = Random.Range(0, emptySlotList.Count);
-            List<Slot> notEmptySlotList = FindNotEmptySlot();
             if (emptySlotList.Count > 0)
             {
                 CarItem tempCarItem = SlotManager.Instance.GetCarItemById(id);
@@ -571,7 +567,6 @@ public class SlotPanel : MonoBehaviour
     public decimal UpdateOutputSpeed()
     {
         decimal num = 0;
-        notEmptySlotList=null;
         notEmptySlotList = FindNotEmptySlot();
         foreach (var slot in notEmptySlotList)
         {
