@@ -47,8 +47,8 @@ public  class CarGameController : MonoBehaviour
     {
         get
         {
-            // Lazily found on the object named "Scripts" when accessed before Awake assigns
-            // nothing else.
+            // Found on the object named "Scripts" at first use, and again after a new scene;
+            // nothing else assigns it.
             if (_instance == null)
             {
                 _instance = GameObject.Find("Scripts").GetComponent<CarGameController>();
